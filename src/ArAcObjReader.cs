@@ -20,6 +20,33 @@ public partial class ArAcObjReader : IDisposable
     public int m_nMeshVerts;
     public string m_pMtlFileName;
 
+    ~ArAcObjReader()
+    {
+        Dispose(false);
+    }
+
+    /// <summary>
+    /// Frees each native block and clears its field, so a second call frees nothing twice.
+    /// </summary>
+    unsafe void ReleaseUnmanaged()
+    {
+        Free(ref Vertices);
+        Free(ref Normals);
+        Free(ref TexCoords);
+        Free(ref m_pArena);
+        Free(ref m_pHashTable);
+        Free(ref m_pHashArena);
+        Free(ref Faces);
+        Free(ref Meshes);
+        Free(ref Materials);
+    }
+
+    static unsafe void Free<T>(ref T* block) where T : unmanaged
+    {
+        Module1.FreeBlock(block);
+        block = null;
+    }
+
     void DisposeManaged()
     {
         ReleaseUnmanaged();

@@ -20,9 +20,21 @@ internal partial class Module1
 	public static extern unsafe void* memcpy(void* p0, void* p1, uint p2);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "")]
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "free")]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	public static extern unsafe void FreeBlock(void* p0);
+
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "malloc")]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* malloc(uint p0);
+
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true, EntryPoint = "realloc")]
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern unsafe void* realloc(void* p0, uint p1);
+
+	static unsafe CArAcTexturedMeshApp* app;
 
 	/// <summary>
 	/// The first int starts at -1 and every other field at 0. FreeTmoMesh depends on the fields at
@@ -60,6 +72,11 @@ internal partial class Module1
 		return a;
 	}
 
+	internal static unsafe void adz(CArSpinlock* a)
+	{
+		*(int*)a = 0;
+	}
+
 	internal static unsafe void ReleaseSpinlock(CArSpinlock* a)
 	{
 	}
@@ -81,6 +98,19 @@ internal partial class Module1
 		*(int*)((byte*)(nint)a + 24) = 0;
 		*(int*)((byte*)(nint)a + 28) = 0;
 		return a;
+	}
+
+	/// <summary>
+	/// Appends the mesh-instance node to the block at offset 16, grown by one pointer, and counts it
+	/// at offset 20.
+	/// </summary>
+	internal static unsafe void afo(ArAc3dsReader* a, Lib3dsFile* f, Lib3dsMeshInstanceNode* node)
+	{
+		int count = *(int*)((byte*)(nint)a + 20);
+		void** nodes = (void**)realloc(*(void**)((byte*)(nint)a + 16), (uint)((count + 1) * sizeof(void*)));
+		nodes[count] = node;
+		*(void***)((byte*)(nint)a + 16) = nodes;
+		*(int*)((byte*)(nint)a + 20) = count + 1;
 	}
 
 	/// <summary>
@@ -290,5 +320,22 @@ internal partial class Module1
 		AcRx.AppRetCode appRetCode = acp((AcRxArxApp*)a, pkt);
 		AcRx.AppRetCode result = appRetCode;
 		return result;
+	}
+
+	/// <summary>
+	/// The host's entry point: the init message creates the app record once and goes to OnInitApp;
+	/// any other message is answered OK.
+	/// </summary>
+	internal static unsafe AcRx.AppRetCode acrxEntryPoint(AcRx.AppMsgCode msg, void* pkt)
+	{
+		if (msg != AcRx.AppMsgCode.kInitAppMsg)
+		{
+			return AcRx.AppRetCode.kRetOK;
+		}
+		if (app == null)
+		{
+			app = (CArAcTexturedMeshApp*)malloc((uint)sizeof(CArAcTexturedMeshApp));
+		}
+		return OnInitApp(app, pkt);
 	}
 }
