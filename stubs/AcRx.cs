@@ -1,5 +1,6 @@
 // Stand-in for the CAD host's SDK, which is not rebuilt here: the app return and message codes
-// that the plug-in uses, the base app record, and the base app's init handler.
+// that the plug-in uses, the base app record, the base app's init handler, and the copy and
+// destroy of the SDK's wide string.
 using System.Runtime.InteropServices;
 
 internal static class AcRx
