@@ -68,11 +68,11 @@ internal partial class Module1
 
 	internal static unsafe CArSpinlock* InitSpinlock(CArSpinlock* a)
 	{
-		adz(a);
+		ResetSpinlock(a);
 		return a;
 	}
 
-	internal static unsafe void adz(CArSpinlock* a)
+	internal static unsafe void ResetSpinlock(CArSpinlock* a)
 	{
 		*(int*)a = 0;
 	}
@@ -104,7 +104,7 @@ internal partial class Module1
 	/// Appends the mesh-instance node to the block at offset 16, grown by one pointer, and counts it
 	/// at offset 20.
 	/// </summary>
-	internal static unsafe void afo(ArAc3dsReader* a, Lib3dsFile* f, Lib3dsMeshInstanceNode* node)
+	internal static unsafe void AddMeshNode(ArAc3dsReader* a, Lib3dsFile* f, Lib3dsMeshInstanceNode* node)
 	{
 		int count = *(int*)((byte*)(nint)a + 20);
 		void** nodes = (void**)realloc(*(void**)((byte*)(nint)a + 16), (uint)((count + 1) * sizeof(void*)));
@@ -115,7 +115,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// Walks a sibling list through the pointer at offset 8. Only nodes whose int at offset 20 is 1
-	/// go to afo, and only their list at offset 12 is walked. Lists under any other node are
+	/// go to AddMeshNode, and only their list at offset 12 is walked. Lists under any other node are
 	/// skipped whole. Recursion depth follows the nesting depth of that list.
 	/// </summary>
 	internal static unsafe void ReadMeshNodes(ArAc3dsReader* a, Lib3dsFile* f, Lib3dsNode* first_node)
@@ -125,7 +125,7 @@ internal partial class Module1
 		{
 			if (*(int*)((byte*)(nint)node + 20) == 1)
 			{
-				afo(a, f, (Lib3dsMeshInstanceNode*)node);
+				AddMeshNode(a, f, (Lib3dsMeshInstanceNode*)node);
 				ReadMeshNodes(a, f, *(Lib3dsNode**)((byte*)(nint)node + 12));
 			}
 			node = *(Lib3dsNode**)((byte*)(nint)node + 8);
@@ -317,7 +317,7 @@ internal partial class Module1
 
 	internal static unsafe AcRx.AppRetCode OnInitApp(CArAcTexturedMeshApp* a, void* pkt)
 	{
-		AcRx.AppRetCode appRetCode = acp((AcRxArxApp*)a, pkt);
+		AcRx.AppRetCode appRetCode = OnInitArxApp((AcRxArxApp*)a, pkt);
 		AcRx.AppRetCode result = appRetCode;
 		return result;
 	}

@@ -23,13 +23,13 @@ internal struct AcRxArxApp
 
 internal partial class Module1
 {
-    internal static unsafe AcRx.AppRetCode acp(AcRxArxApp* a, void* pkt)
+    internal static unsafe AcRx.AppRetCode OnInitArxApp(AcRxArxApp* a, void* pkt)
     {
         return AcRx.AppRetCode.kRetOK;
     }
 
     // The SDK's wide string: a buffer of UTF-16 units at 0 and their count at 4.
-    internal static unsafe void aaw(AcDMMWideString* target, AcDMMWideString* source)
+    internal static unsafe void CopyWideString(AcDMMWideString* target, AcDMMWideString* source)
     {
         int length = *(int*)((byte*)(nint)source + 4);
         void* buffer = malloc((uint)length * 2u);
@@ -38,7 +38,7 @@ internal partial class Module1
         *(int*)((byte*)(nint)target + 4) = length;
     }
 
-    internal static unsafe void aax(AcDMMWideString* target)
+    internal static unsafe void DestroyWideString(AcDMMWideString* target)
     {
         FreeBlock(*(void**)target);
         *(void**)target = null;

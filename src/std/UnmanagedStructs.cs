@@ -15,12 +15,12 @@ internal struct AcDMMWideString
     /// </summary>
     public static unsafe void CopyFrom(AcDMMWideString* target, AcDMMWideString* source)
     {
-        Module1.aaw(target, source);
+        Module1.CopyWideString(target, source);
     }
 
     public static unsafe void Destroy(AcDMMWideString* target)
     {
-        Module1.aax(target);
+        Module1.DestroyWideString(target);
     }
 }
 
@@ -35,7 +35,7 @@ namespace std
     {
         public static unsafe void Assign(ByteSpan* target, ByteSpan* source)
         {
-            Module1.akj(target, source);
+            Module1.AssignByteSpan(target, source);
         }
     }
 
@@ -44,7 +44,7 @@ namespace std
     {
         public static unsafe void Assign(ArrayPointer* target, ArrayPointer* source)
         {
-            Module1.akq(target, source);
+            Module1.AssignArrayPointer(target, source);
         }
     }
 
@@ -53,7 +53,7 @@ namespace std
     {
         public static unsafe void Assign(ArrayView* target, ArrayView* source)
         {
-            Module1.akv(target, source);
+            Module1.AssignArrayView(target, source);
         }
     }
 
@@ -62,7 +62,7 @@ namespace std
     {
         public static unsafe void Assign(BlockBuffer* target, BlockBuffer* source)
         {
-            Module1.avs(target, source);
+            Module1.AssignBlockBuffer(target, source);
         }
     }
 
@@ -71,7 +71,7 @@ namespace std
     {
         public static unsafe void Assign(IndexKey* target, IndexKey* source)
         {
-            Module1.ard(target, source);
+            Module1.AssignIndexKey(target, source);
         }
     }
 }
