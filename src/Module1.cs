@@ -137,8 +137,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe ArVec3* ConstructVec(ArVec3* a)
 	{
-		ArVec3* result = a;
-		return result;
+		return a;
 	}
 
 	internal static unsafe ArVec3* ConstructVec(ArVec3* a, float f0, float f1, float f2)
@@ -146,8 +145,7 @@ internal partial class Module1
 		*(float*)a = f0;
 		*(float*)((byte*)(nint)a + 4) = f1;
 		*(float*)((byte*)(nint)a + 8) = f2;
-		ArVec3* result = a;
-		return result;
+		return a;
 	}
 
 	/// <summary>
@@ -155,50 +153,42 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe float* VecAt(ArVec3* a, int i)
 	{
-		float* result = (float*)((byte*)(nint)a + i * 4);
-		return result;
+		return (float*)((byte*)a + i * 4);
 	}
 
 	internal static unsafe float* VecAtConst(ArVec3* a, int i)
 	{
-		float* result = (float*)((byte*)(nint)a + i * 4);
-		return result;
+		return (float*)((byte*)a + i * 4);
 	}
 
 	internal static unsafe float* VecX(ArVec3* a)
 	{
-		float* result = (float*)a;
-		return result;
+		return (float*)a;
 	}
 
 	internal static unsafe float* VecY(ArVec3* a)
 	{
-		float* result = (float*)((byte*)(nint)a + 4);
-		return result;
+		return (float*)((byte*)a + 4);
 	}
 
 	internal static unsafe float* VecZ(ArVec3* a)
 	{
-		float* result = (float*)((byte*)(nint)a + 8);
-		return result;
+		return (float*)((byte*)a + 8);
 	}
 
 	internal static unsafe float* VecXConst(ArVec3* a)
 	{
-		float* result = (float*)a;
-		return result;
+		return (float*)a;
 	}
 
 	internal static unsafe float* VecYConst(ArVec3* a)
 	{
-		float* result = (float*)((byte*)(nint)a + 4);
-		return result;
+		return (float*)((byte*)a + 4);
 	}
 
 	internal static unsafe float* VecZConst(ArVec3* a)
 	{
-		float* result = (float*)((byte*)(nint)a + 8);
-		return result;
+		return (float*)((byte*)a + 8);
 	}
 
 	/// <summary>
@@ -207,8 +197,7 @@ internal partial class Module1
 	internal static unsafe ArVec3* NegateVec(ArVec3* a, ArVec3* b)
 	{
 		ConstructVec(b, -(*(float*)a), -(*(float*)((byte*)(nint)a + 4)), -(*(float*)((byte*)(nint)a + 8)));
-		ArVec3* result = b;
-		return result;
+		return b;
 	}
 
 	/// <summary>
@@ -230,8 +219,7 @@ internal partial class Module1
 	internal static unsafe ArMatrix* CopyMatrix(ArMatrix* a, ArMatrix* m)
 	{
 		memcpy((void*)a, (void*)m, 64u);
-		ArMatrix* result = a;
-		return result;
+		return a;
 	}
 
 	internal static unsafe void SetIdentity(ArMatrix* a)
@@ -317,9 +305,7 @@ internal partial class Module1
 
 	internal static unsafe AcRx.AppRetCode OnInitApp(CArAcTexturedMeshApp* a, void* pkt)
 	{
-		AcRx.AppRetCode appRetCode = OnInitArxApp((AcRxArxApp*)a, pkt);
-		AcRx.AppRetCode result = appRetCode;
-		return result;
+		return OnInitArxApp((AcRxArxApp*)a, pkt);
 	}
 
 	/// <summary>
