@@ -31,17 +31,17 @@ internal partial class Module1
     // The SDK's wide string: a buffer of UTF-16 units at 0 and their count at 4.
     internal static unsafe void CopyWideString(AcDMMWideString* target, AcDMMWideString* source)
     {
-        int length = *(int*)((byte*)(nint)source + 4);
+        int length = *(int*)((byte*)source + 4);
         void* buffer = malloc((uint)length * 2u);
         memcpy(buffer, *(void**)source, (uint)length * 2u);
         *(void**)target = buffer;
-        *(int*)((byte*)(nint)target + 4) = length;
+        *(int*)((byte*)target + 4) = length;
     }
 
     internal static unsafe void DestroyWideString(AcDMMWideString* target)
     {
         FreeBlock(*(void**)target);
         *(void**)target = null;
-        *(int*)((byte*)(nint)target + 4) = 0;
+        *(int*)((byte*)target + 4) = 0;
     }
 }
